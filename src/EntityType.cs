@@ -1,0 +1,4 @@
+public enum EntityType
+{
+    DEFAULT_ENTITY_TYPE
+}

@@ -1,0 +1,4 @@
+public enum MessageType
+{
+    NO_MESSAGE
+}
