@@ -102,7 +102,7 @@ public class MenuScreen : Singleton<MenuScreen>
 
 	#endregion
 
-	public void Awake()
+	protected override void SubclassAwake()
 	{		
 		carsMenu.Init();
 		coinsNumber = PlayerPrefs.GetInt("Coins",0);
@@ -114,6 +114,10 @@ public class MenuScreen : Singleton<MenuScreen>
 		{
 			PlayerPrefs.SetString("LAST_ADS_TIME", DateTime.Now.Ticks.ToString());
 		}
+
+		FB.Init(rankingManager.Init);
+		StringTable.LoadLanguage(Application.systemLanguage == SystemLanguage.Portuguese ? StringTable.PT_BR : StringTable.OTHER);
+		StringTable.ReplaceTexts();
 	}
 
 	private void GiveCoins()

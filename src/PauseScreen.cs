@@ -15,7 +15,7 @@ public class PauseScreen : Singleton<PauseScreen>
 
 	#endregion
 
-	private void Awake()
+	protected override void SubclassAwake()
 	{
 		IsVisible = false;
 	}

@@ -51,7 +51,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
 	[SerializeField]
 	private float mirroredTileOffset = 42f;
 	
-	void Awake()
+	protected override void SubclassAwake()
 	{
         onUseRoadtileList = new List<Tile>();
 		
@@ -328,7 +328,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
 
     /// <summary>
     /// Returns every tile to its pool, with the initial tile first, then rebuilds from z 0 through
-    /// Awake and Start.
+    /// SubclassAwake and Start.
     /// </summary>
     public void Reset()
     {
@@ -365,7 +365,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
         }
         rankingItems.Clear();
 
-        Awake();
+        SubclassAwake();
         Start();
     }
 }
