@@ -345,9 +345,8 @@ public class DriveManager : Singleton<DriveManager>
             car.GetComponent<RacingGameKit.Racers.RGK_Racer_Pro_AI>().enabled = enable;
             car.GetComponent<RacingGameKit.RGKCar.RGKCar_Engine>().enabled = enable;
 
-            // Wheels are collected on the first call and the list is reused afterwards.
-            if (wheels == null)
-                wheels = new List<RacingGameKit.RGKCar.RGKCar_Wheel>(car.GetComponentsInChildren<RacingGameKit.RGKCar.RGKCar_Wheel>());
+            // Wheels are collected from the car in hand, which changes with every race.
+            wheels = new List<RacingGameKit.RGKCar.RGKCar_Wheel>(car.GetComponentsInChildren<RacingGameKit.RGKCar.RGKCar_Wheel>());
 
             foreach (RacingGameKit.RGKCar.RGKCar_Wheel wheel in wheels)
             {

@@ -169,12 +169,12 @@ public class MessagePopup : Singleton<MessagePopup>
 
 	private void OnShowCompleted()
 	{
-		DisableInput ();
+		EnableInput ();
 	}
 
 	private void OnHideCompleted()
 	{
-		EnableInput ();
+		DisableInput ();
 	}
 
 	void Update()

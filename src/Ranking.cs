@@ -76,6 +76,7 @@ public class Ranking : MonoBehaviour
 
 	public void EnableRankingItems(bool enable)
 	{
+		rankingContent.SetActive(enable);
 	}
 
 	public void UpdateRanking()
@@ -167,6 +168,7 @@ public class Ranking : MonoBehaviour
 
 	private void OnClickFacebookButton()
 	{		
+		FB.Login("user_friends,publish_actions", OnConnectToFacebook);
 	}
 
 	private void OnConnectToFacebook(FBResult result)

@@ -77,11 +77,12 @@ public class RateMePopup : Singleton<RateMePopup>
 	}
 	
 	/// <summary>
-	/// Sets the flag but leaves the popup visible.
+	/// Sets the flag and hides the popup.
 	/// </summary>
 	private void OnClickNever()
 	{
 		PlayerPrefs.SetInt("ShouldShowRateMePopup", 0);
+		Hide();
 	}
 	
 	private void EnableInput()
@@ -127,9 +128,10 @@ public class RateMePopup : Singleton<RateMePopup>
 
 	private void Update()
 	{
-		// Escape is read only while input is enabled.
+		// Escape is read only while input is enabled, and closes the popup as No does.
 		if (IsInputEnabled() && Input.GetKeyUp(KeyCode.Escape))
 		{
+			OnClickNo();
 		}
 	}
 }

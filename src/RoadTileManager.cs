@@ -55,8 +55,8 @@ public class RoadTileManager : Singleton<RoadTileManager>
 	{
         onUseRoadtileList = new List<Tile>();
 		
-		// tileList[0] is the initial tile. AddRoadTile draws only from index 1 up, so it is placed
-		// only here.
+		// tileList[0] is the initial tile, placed here and taken out of the pool before AddRoadTile
+		// draws.
 		Tile firstTile = tileList[0];
 		tileList.RemoveAt(0);
 		
@@ -163,9 +163,9 @@ public class RoadTileManager : Singleton<RoadTileManager>
 	
 	private void AddRoadTile()
 	{
-		// The int overload excludes the max, so the index is 1..Count-1. The pool needs at least
-		// two tiles.
-		Tile newTile = tileList[Random.Range(1, tileList.Count)];
+		// The int overload excludes the max, so the index is 0..Count-1. The pool needs at least
+		// one tile.
+		Tile newTile = tileList[Random.Range(0, tileList.Count)];
 		
 		float randomChance = Random.Range(0.0f, 1.0f);
 		float xOffset = 0f;
@@ -225,8 +225,8 @@ public class RoadTileManager : Singleton<RoadTileManager>
 		
 		onUseRoadtileList.RemoveAt(1); //Remove old tile
 		
-		// The initial tile must go back to index 0 so that Awake can take it and random picks skip
-		// it.
+		// The initial tile must go back to index 0 so that SubclassAwake can take it out of the
+		// pool.
 		if (oldTile.name == "000InitialTile")
 		{
             tileList.Insert(0, oldTile);

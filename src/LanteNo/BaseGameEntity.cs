@@ -57,8 +57,7 @@ namespace LanteNo
 			mReadyForTriggerUpdate = false;
 			
 			mAlive = true;
-			// Timer starts at 30, not 0, so GetTime already reads 30 before any ResetTimer.
-			mTime = 30.0f;
+			mTime = 0.0f;
 		}
 		
 		/// @brief If there's a current state, the finite state machine
