@@ -13,7 +13,8 @@ public class Tile : MonoBehaviour
 	/// </summary>
 	public Transform backFit, frontFit;
 
-    void Start()
+    // Pooled tiles are enabled each time they are laid, so each lay can score again.
+    void OnEnable()
     {
         hasBeenCrossed = false;
     }

@@ -82,6 +82,9 @@ public class JobTests : SceneTest
 		Assert.Contains("RaceScore: 0 |", Race("wait 0.8"));
 		Assert.Contains("RaceScore: 0 |", Do("wait 0.2"));
 		Assert.Contains("RaceScore: 2 |", Do("wait 4"));
+		Fall();
+		Do("click Play");
+		Assert.All(RoadTileManager.Instance.onUseRoadtileList, t => Assert.False(t.hasBeenCrossed));
 	}
 
 	[Fact]
