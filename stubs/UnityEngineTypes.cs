@@ -213,7 +213,7 @@ namespace UnityEngine
 		public static float timeScale = 1;
 	}
 
-	public enum KeyCode { None, Return, Escape, Space, A, D, LeftArrow, RightArrow }
+	public enum KeyCode { Return, Escape, A, D }
 
 	/// <summary>The host sets the keys held, mouse button 0 and the mouse position for the next frame.</summary>
 	public static class Input
@@ -271,7 +271,7 @@ namespace UnityEngine
 		static System.Random random = new System.Random();
 		public static int seed { set { random = new System.Random(value); } }
 		public static int Range(int min, int max) { return max <= min ? min : random.Next(min, max); }
-		public static float Range(float min, float max) { return min + (float)random.NextDouble() * (max - min); }
+		public static float Range(float min, float max) { return min + random.Next(1000001) / 1000000f * (max - min); }
 		public static float RandomRange(float min, float max) { return Range(min, max); }
 	}
 
@@ -295,7 +295,7 @@ namespace UnityEngine
 			get
 			{
 				SystemLanguage language;
-				return Enum.TryParse(CultureInfo.CurrentCulture.TwoLetterISOLanguageName == "iv" ? "Unknown" : new CultureInfo(CultureInfo.CurrentCulture.TwoLetterISOLanguageName).EnglishName, out language) ? language : SystemLanguage.Unknown;
+				return Enum.TryParse(CultureInfo.GetCultureInfo(CultureInfo.CurrentCulture.TwoLetterISOLanguageName).EnglishName, out language) ? language : SystemLanguage.Unknown;
 			}
 		}
 		public static void OpenURL(string url) { Console.WriteLine("Open URL " + url); }
