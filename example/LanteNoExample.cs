@@ -24,19 +24,20 @@ public static class LanteNoExample
 		MessageDispatcher.Instance().DispatchDelayedMessages();
 	}
 
-	public static Racer Spawn(string name)
+	/// <summary>Instantiates an entity of the given class into the scene, under its own name.</summary>
+	public static T Spawn<T>(string name) where T : BaseGameEntity
 	{
 		var prefab = new GameObject(name);
-		prefab.AddComponent<Racer>();
-		var racer = ((GameObject)Object.Instantiate(prefab)).GetComponent<Racer>();
+		prefab.AddComponent<T>();
+		var racer = ((GameObject)Object.Instantiate(prefab)).GetComponent<T>();
 		racer.name = name;
 		return racer;
 	}
 
 	public static void Run()
 	{
-		var red = Spawn("Red");
-		var blue = Spawn("Blue");
+		var red = Spawn<Racer>("Red");
+		var blue = Spawn<Racer>("Blue");
 		Frame();
 		Console.WriteLine("entities: " + red.name + " #" + red.ID + ", " + blue.name + " #" + blue.ID + "; #" + blue.ID + " is " + EntityManager.Instance().GetEntityFromID(blue.ID).name);
 

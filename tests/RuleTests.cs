@@ -27,18 +27,11 @@ public class RuleTests : SceneTest
 		public override bool OnMessage(BaseGameEntity entity, Telegram message) { log.Add("message"); return handles; }
 	}
 
-	static Probe Spawn()
-	{
-		var prefab = new GameObject("Probe");
-		prefab.AddComponent<Probe>();
-		return ((GameObject)Object.Instantiate(prefab)).GetComponent<Probe>();
-	}
-
 	[Fact]
 	public void LanteNoEntitiesTelegramsAndStates()
 	{
 		EntityManager.Instance().Reset();
-		Probe a = Spawn(), b = Spawn();
+		Probe a = LanteNoExample.Spawn<Probe>("A"), b = LanteNoExample.Spawn<Probe>("B");
 		Assert.NotEqual(a.ID, b.ID);
 		Assert.Same(b, EntityManager.Instance().GetEntityFromID(b.ID));
 		var dispatcher = MessageDispatcher.Instance();
