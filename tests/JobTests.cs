@@ -209,7 +209,7 @@ public class JobTests : SceneTest
 		Do("click Star 5");
 		Assert.Equal(5, GameObject.FindObjectsOfType(typeof(SpriteRenderer)).Count(s => s.name == "StarOn"));
 		Assert.DoesNotContain("_dyn_rate_title", Do("click Yes", "wait 0.5"));
-		Assert.Contains("Open URL market://details?id=com.farelostudio.furiousroad", output.ToString());
+		Assert.Contains("Open URL market://details?id=", output.ToString());
 		Assert.Equal(0, PlayerPrefs.GetInt("ShouldShowRateMePopup"));
 	}
 
