@@ -131,7 +131,7 @@ public class JobTests : SceneTest
 		Load();
 		Assert.DoesNotContain("_dyn_paused", Do("press escape"));
 		Race("wait 1");
-		Assert.Contains("_dyn_paused: Paused | Resume: Resume", Do("press escape"));
+		Assert.Contains("_dyn_paused: Pausa | Resume: Resume", Do("press escape"));
 		var z = Car().transform.position.z;
 		Do("wait 1");
 		Assert.Equal(0, Time.timeScale);
