@@ -47,6 +47,12 @@ public class RuleTests : SceneTest
 		dispatcher.DispatchMessage(0, b.ID, MessageType.NO_MESSAGE, "channel", false, MessageChannel.ENEMIES_CHANNEL);
 		Assert.Equal(new[] { "channel" }, a.got);
 		Assert.Equal("type", b.got.Last());
+		dispatcher.DispatchMessage(0.1, a.ID, EntityType.DEFAULT_ENTITY_TYPE, MessageType.NO_MESSAGE, "both", true);
+		dispatcher.DispatchMessage(0.1, b.ID, a.ID, MessageType.NO_MESSAGE, "channel later", MessageChannel.ENEMIES_CHANNEL);
+		dispatcher.DispatchMessage(0.1, a.ID, b.ID, MessageType.NO_MESSAGE, "channel later", MessageChannel.ENEMIES_CHANNEL);
+		for (int i = 0; i < 7; i++) LanteNoExample.Frame();
+		Assert.Equal(new[] { "both", "channel later" }, a.got.Skip(1).OrderBy(s => s));
+		Assert.Equal(new[] { "both", "channel later" }, b.got.Skip(3).OrderBy(s => s));
 
 		Recorder first = new Recorder(), global = new Recorder { handles = true };
 		var fillBar = new StateCarMiniGameFillBar();
@@ -84,6 +90,8 @@ public class RuleTests : SceneTest
 		Telegram late = new Telegram(2.0, 1, 2, MessageType.NO_MESSAGE, null), other = new Telegram(1.0, 1, 3, MessageType.NO_MESSAGE, null);
 		Assert.True(early == near && !(early < near) && !(near > early));
 		Assert.True(early != other && early != late && early < late && late > early);
+		Telegram none = null;
+		Assert.True(none == null && early != null && none != early && !early.Equals(null));
 		var list = new List<Telegram> { late, early };
 		list.Sort(new TelegramComparer<Telegram>());
 		Assert.Equal(new[] { early, late }, list);

@@ -24,7 +24,7 @@ namespace LanteNo
 		//--- Constructor
 		private MessageDispatcher() 
 		{
-			priorityQ = new SortedDictionary<double, Telegram>();
+			priorityQ = new List<Telegram>();
 		}
 
 		//--- Singleton
@@ -34,9 +34,9 @@ namespace LanteNo
 		//-----------------------DATA
 		
 		/// @brief The message dispatcher employs a priority queue, that is used to
-		/// store delayed messages until needed. The queue is a SortedDictionary
-		/// keyed by dispatch time.
-		private SortedDictionary<double, Telegram> priorityQ;
+		/// store delayed messages until needed. The queue is a list, sorted by
+		/// dispatch time when the delayed messages are dispatched.
+		private List<Telegram> priorityQ;
 
 		//-----------------------IMPLEMENTATION
 
@@ -85,7 +85,7 @@ namespace LanteNo
 				// Due time = Time.time + delay, e.g. 12.0 + 1.5 = 13.5 s of game time.
 				telegram.DispatchTime = currentTime + delay;
 				
-				priorityQ.Add(telegram.DispatchTime, telegram);
+				priorityQ.Add(telegram);
 			}
 		}
 		
@@ -119,7 +119,7 @@ namespace LanteNo
 				
 				telegram.DispatchTime = currentTime + delay;
 				
-				priorityQ.Add(telegram.DispatchTime, telegram);
+				priorityQ.Add(telegram);
 			}
 		}
 		
@@ -174,7 +174,7 @@ namespace LanteNo
 
 			// A sorted copy lets handlers queue new telegrams while this loop runs; those wait for
 			// a later call.
-			List<Telegram> telegramList = new List<Telegram>(priorityQ.Values);
+			List<Telegram> telegramList = new List<Telegram>(priorityQ);
 			
 			TelegramComparer<Telegram> comparer = new TelegramComparer<Telegram>();
 			
@@ -194,7 +194,7 @@ namespace LanteNo
 					Discharge(ref pReceiver, telegram);
 				}
 
-				priorityQ.Remove(telegramList[0].DispatchTime);
+				priorityQ.RemoveAll(t => ReferenceEquals(t, telegram));
 				
 				telegramList.RemoveAt(0);
 			}

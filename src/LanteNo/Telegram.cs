@@ -102,9 +102,9 @@ namespace LanteNo
 		//------------------------Overrides--------
 		public override bool Equals(object pMsg)
 		{
-			// The cast throws for a non-Telegram argument, and a null argument throws on member
-			// access.
+			// The cast throws for a non-Telegram argument; a null argument is not equal.
 			Telegram t1 = (Telegram)pMsg;
+			if (ReferenceEquals(t1, null)) return false;
 			
 			return (Math.Abs(this.DispatchTime - t1.DispatchTime) < smallestDelay) && 
 				    this.Sender == t1.Sender && this.Receiver == t1.Receiver && this.Message == t1.Message;
@@ -121,13 +121,13 @@ namespace LanteNo
 		
 		public static bool operator ==(Telegram msg1, Telegram msg2)
 		{
-			// Throws if the left operand is null.
+			if (ReferenceEquals(msg1, null)) return ReferenceEquals(msg2, null);
 			return msg1.Equals(msg2);
 		}			
 		
 		public static bool operator !=(Telegram msg1, Telegram msg2)
 		{
-			return !msg1.Equals(msg2);
+			return !(msg1 == msg2);
 		}
 		
 		/// <summary>
