@@ -65,7 +65,7 @@ namespace LanteNo
 
         public void ChangeState(State newState)
         {
-            if (newState == null) Debug.LogError("Trying to assign a null state to current");
+            if (newState == null) { Debug.LogError("Trying to assign a null state to current"); return; }
             // Previous is recorded before Exit runs, so RevertToPreviousState can return here.
             mPreviousState = mCurrentState;
             if (mCurrentState != null) mCurrentState.Exit(owner);
@@ -83,7 +83,7 @@ namespace LanteNo
         public bool IsInState(Type state)
         {
             // Exact type match only; a subclass of the given type does not count.
-            if (mCurrentState.GetType() == state) return true;
+            if (mCurrentState != null && mCurrentState.GetType() == state) return true;
             return false;
         }
 
