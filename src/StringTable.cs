@@ -22,9 +22,9 @@ public static class StringTable
 		strTable = new JSONObject(text);
 		for (int i = 0; i < strTable.keys.Count; i++)
 		{
-			string text2 = strTable.keys[i] as string;
-			JSONObject field = strTable.GetField(text2);
-			strTable.SetField(text2, field);
+			string key = strTable.keys[i];
+			JSONObject field = strTable.GetField(key);
+			strTable.SetField(key, field);
 		}
 	}
 
@@ -46,29 +46,29 @@ public static class StringTable
 
 	public static void ReplaceTexts()
 	{
-		Object[] array = Object.FindObjectsOfType(typeof(tk2dTextMesh));
-		for (int i = 0; i < array.Length; i++)
+		Object[] textMeshes = Object.FindObjectsOfType(typeof(tk2dTextMesh));
+		for (int i = 0; i < textMeshes.Length; i++)
 		{
-			tk2dTextMesh tk2dTextMesh = (tk2dTextMesh)array[i];
+			tk2dTextMesh textMesh = (tk2dTextMesh)textMeshes[i];
 			// Only names starting with "_dyn_" are localized; Replace strips every "_dyn_", so
 			// "_dyn_title" reads key "title".
-			if (tk2dTextMesh.name.IndexOf("_dyn_") == 0)
+			if (textMesh.name.IndexOf("_dyn_") == 0)
 			{
-				tk2dTextMesh.text = GetText(tk2dTextMesh.name.Replace("_dyn_", string.Empty));
-				tk2dTextMesh.Commit();
+				textMesh.text = GetText(textMesh.name.Replace("_dyn_", string.Empty));
+				textMesh.Commit();
 			}
 		}
 	}
 
 	public static void ReplaceTextInChild(GameObject parent)
 	{
-		tk2dTextMesh[] componentsInChildren = parent.GetComponentsInChildren<tk2dTextMesh>();
-		for (int i = 0; i < componentsInChildren.Length; i++)
+		tk2dTextMesh[] textMeshes = parent.GetComponentsInChildren<tk2dTextMesh>();
+		for (int i = 0; i < textMeshes.Length; i++)
 		{
-			if (componentsInChildren[i].name.IndexOf("_dyn_") == 0)
+			if (textMeshes[i].name.IndexOf("_dyn_") == 0)
 			{
-				componentsInChildren[i].text = GetText(componentsInChildren[i].name.Replace("_dyn_", string.Empty));
-				componentsInChildren[i].Commit();
+				textMeshes[i].text = GetText(textMeshes[i].name.Replace("_dyn_", string.Empty));
+				textMeshes[i].Commit();
 			}
 		}
 	}
@@ -76,7 +76,6 @@ public static class StringTable
 	public static string GetText(string textId)
 	{
 		// A missing key, such as "title", shows "#title".
-		string str = (!strTable.HasField(textId)) ? ("#" + textId) : strTable.GetField(textId).str;
-		return str;
+		return strTable.HasField(textId) ? strTable.GetField(textId).str : "#" + textId;
 	}
 }
