@@ -45,7 +45,7 @@ public class CarButton : MonoBehaviour
 
 		// Ownership is stored in PlayerPrefs under the car name, so two cars with the same name
 		// share it.
-		isPurchased = PlayerPrefs.GetInt(carName, 0)>0? true: false;
+		isPurchased = PlayerPrefs.GetInt(carName, 0) > 0;
 
 	}
 	

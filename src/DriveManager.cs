@@ -208,9 +208,7 @@ public class DriveManager : Singleton<DriveManager>
 	/// </summary>
 	private void CameraControl()
 	{
-		int type = (int)camera.GetComponent<Race_Camera>().cameraStyle;
-
-		if (type == (int)Race_Camera.Race_Camera_Style.First_Person)
+		if (camera.GetComponent<Race_Camera>().cameraStyle == Race_Camera.Race_Camera_Style.First_Person)
 		{
 			// Only the first-person style is positioned here; other styles are left to
 			// Race_Camera.
@@ -274,8 +272,7 @@ public class DriveManager : Singleton<DriveManager>
 			}
 
 			// Now the Y of the waypoint
-			Vector3 newPos = waypointPosition;
-			Ray ray = new Ray(newPos + Vector3.up * 5, Vector3.down);
+			Ray ray = new Ray(waypointPosition + Vector3.up * 5, Vector3.down);
 			RaycastHit hit;
 			
 			if (Physics.Raycast(ray, out hit, 20f, layerTrack))

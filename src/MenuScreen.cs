@@ -169,8 +169,7 @@ public class MenuScreen : Singleton<MenuScreen>
 			raceScoreLabel.gameObject.SetActive(false);
 			
 			long lastTime = long.Parse(PlayerPrefs.GetString("LAST_ADS_TIME"));
-			DateTime timeNow = DateTime.Now;
-			long ticks = timeNow.Ticks;
+			long ticks = DateTime.Now.Ticks;
 			// Ticks are 100 ns units; e.g. 1,200,000,000 ticks elapsed give 120 seconds, the
 			// minimum gap between interstitials.
 			long seconds = (ticks - lastTime) / TimeSpan.TicksPerSecond;
@@ -180,7 +179,7 @@ public class MenuScreen : Singleton<MenuScreen>
 				// The timestamp is stored when the ad is scheduled, not when it appears, so the
 				// delay does not count towards the next gap.
 				PlayerPrefs.SetString("LAST_ADS_TIME", ticks.ToString());
-				Invoke("ShowInterstitial", (float)UnityEngine.Random.RandomRange(minTimeToShowInterstitial, maxTimeToShowInterstitial));
+				Invoke("ShowInterstitial", UnityEngine.Random.RandomRange(minTimeToShowInterstitial, maxTimeToShowInterstitial));
 			}
 		}
 		

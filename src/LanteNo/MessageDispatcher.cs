@@ -74,16 +74,14 @@ namespace LanteNo
 			Telegram telegram = new Telegram(0, sender, receiver, msg, extraInfo);
 			
 			// If there's no delay, send the message immediately
-			if(delay <= 0)
+			if(delay <= SEND_MSG_IMMEDIATELY)
 			{
 				Discharge(ref pReceiver, telegram);
 			}
 			else
 			{
-				double currentTime = Time.time;
-				
 				// Due time = Time.time + delay, e.g. 12.0 + 1.5 = 13.5 s of game time.
-				telegram.DispatchTime = currentTime + delay;
+				telegram.DispatchTime = Time.time + delay;
 				
 				priorityQ.Add(telegram);
 			}
@@ -109,15 +107,13 @@ namespace LanteNo
 			Telegram telegram = new Telegram(0, sender, receiver, msg, extraInfo, channel);
 			
 			// If there's no delay, send the message immediately
-			if(delay <= 0)
+			if(delay <= SEND_MSG_IMMEDIATELY)
 			{
 				Discharge(ref pReceiver, telegram);
 			}
 			else
 			{
-				double currentTime = Time.time;
-				
-				telegram.DispatchTime = currentTime + delay;
+				telegram.DispatchTime = Time.time + delay;
 				
 				priorityQ.Add(telegram);
 			}
