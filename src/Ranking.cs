@@ -92,23 +92,23 @@ public class Ranking : MonoBehaviour
 
 			var datas = json["data"].AsArray;
 			
-			var rankingItensDescriptor = new List<RankingDescriptor>();
+			var rankingDescriptors = new List<RankingDescriptor>();
 
 			RankingDescriptor playerDescriptor = null;
 
 			int pos = 0;
 			foreach(SimpleJSON.JSONNode item in datas)
 			{
-				var itemDescriptors = new RankingDescriptor();
-				itemDescriptors.facebookId = item["user"]["id"];
-				itemDescriptors.score = int.Parse(item["score"]);
-				itemDescriptors.name = item["user"]["name"];
+				var itemDescriptor = new RankingDescriptor();
+				itemDescriptor.facebookId = item["user"]["id"];
+				itemDescriptor.score = int.Parse(item["score"]);
+				itemDescriptor.name = item["user"]["name"];
 
-				rankingItensDescriptor.Add(itemDescriptors);
+				rankingDescriptors.Add(itemDescriptor);
 
-				if(itemDescriptors.facebookId == FB.UserId)
+				if(itemDescriptor.facebookId == FB.UserId)
 				{
-					playerDescriptor = itemDescriptors;
+					playerDescriptor = itemDescriptor;
 					// playerPosition is the player's index in the server order, counted before
 					// sorting.
 					playerPosition = pos;
@@ -117,11 +117,10 @@ public class Ranking : MonoBehaviour
 			}
 
 			// Sorts by descending score through RankingDescriptor.CompareTo.
-			rankingItensDescriptor.Sort();
+			rankingDescriptors.Sort();
 
 			int currentPosition = 1;
-			bool playerFound = false;
-			foreach(var item in rankingItensDescriptor)
+			foreach(var item in rankingDescriptors)
 			{
 				// Skips ids that already have a row, so each user appears once and positions stay
 				// consecutive.
@@ -278,7 +277,7 @@ public class Ranking : MonoBehaviour
 		if (this.myRankingItem != null) {
 			// Position counts from 1, so the last row gives 1.0 and the first of 10 rows gives
 			// 0.1.
-			float pos = (float)this.myRankingItem.Position / (float)rankingItems.Count;
+			float pos = (float)this.myRankingItem.Position / rankingItems.Count;
 			scrollableArea.SetScrollPercentWithoutEvent (pos);			
 		}
 	}

@@ -49,8 +49,8 @@ public class RateMePopup : Singleton<RateMePopup>
 
 	private void EnableNeverButton()
 	{
-		int numberOfTimesBeforeShow = PlayerPrefs.GetInt("RateMePopupDisplayedTimes", 0);
-		if (numberOfTimesBeforeShow < numberOfTimesBeforeShowNeverButton)
+		int displayedTimes = PlayerPrefs.GetInt("RateMePopupDisplayedTimes", 0);
+		if (displayedTimes < numberOfTimesBeforeShowNeverButton)
 		{
 			neverButton.SetActive(false);
 		}

@@ -44,7 +44,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
 
     [SerializeField]
     private FriendPictureSupport friendPictureSupportPrefab;
-    List<FriendPictureSupport> rankingItems;
+    List<FriendPictureSupport> friendBoards;
 
     private bool isTutorial = false;
 	
@@ -73,7 +73,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
 		
 		onUseWatertileList.Add(firstWaterTile);
 
-        rankingItems = new List<FriendPictureSupport>();
+        friendBoards = new List<FriendPictureSupport>();
 	}
 	
 	void Start ()
@@ -139,13 +139,13 @@ public class RoadTileManager : Singleton<RoadTileManager>
                 RemoveRoadTile();
             }
 		}
-        for (int i = 0; i < rankingItems.Count; i++ )
+        for (int i = 0; i < friendBoards.Count; i++ )
         {
-            FriendPictureSupport item = rankingItems[i];
+            FriendPictureSupport item = friendBoards[i];
             if (car.transform.position.z - 100 > item.transform.position.z)
             {
                 // Step back after removing so the next item is not skipped.
-                rankingItems.Remove(item);
+                friendBoards.Remove(item);
                 Destroy(item.gameObject);
                 i--;
             }
@@ -195,9 +195,8 @@ public class RoadTileManager : Singleton<RoadTileManager>
 
     private void AddTestingRoadTile()
     {
-        Tile newTile = testTile;
         // Test tiles are fresh copies each time and are destroyed on removal, not pooled.
-        Tile tileInstance = (Tile) Instantiate(newTile);
+        Tile tileInstance = (Tile) Instantiate(testTile);
 
         tileInstance.gameObject.SetActive(true);
         tileInstance.transform.position = new Vector3(0, 0, onUseRoadtileList[onUseRoadtileList.Count - 1].frontFit.position.z + Mathf.Abs(tileInstance.backFit.transform.localPosition.z));
@@ -287,7 +286,7 @@ public class RoadTileManager : Singleton<RoadTileManager>
                 ranking.RankingItems[i].FacebookId != FB.UserId)
             {
                 FriendPictureSupport item = InstantiateRankingItem(ranking.RankingItems[i], new Vector3(21, position.y, position.z - 10));
-                rankingItems.Add(item);
+                friendBoards.Add(item);
             }
         }
     }
@@ -359,11 +358,11 @@ public class RoadTileManager : Singleton<RoadTileManager>
             }
         }
 
-        foreach (FriendPictureSupport item in rankingItems)
+        foreach (FriendPictureSupport item in friendBoards)
         {
             Destroy(item.gameObject);
         }
-        rankingItems.Clear();
+        friendBoards.Clear();
 
         SubclassAwake();
         Start();
