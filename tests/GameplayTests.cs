@@ -7,7 +7,7 @@ using RacingGameKit.Racers;
 using UnityEngine;
 using Xunit;
 
-public class JobTests : SceneTest
+public class GameplayTests : SceneTest
 {
 	[Fact]
 	public void StartShowsTheMenuWithSavedValues()
