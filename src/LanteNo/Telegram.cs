@@ -103,11 +103,11 @@ namespace LanteNo
 		public override bool Equals(object pMsg)
 		{
 			// The cast throws for a non-Telegram argument; a null argument is not equal.
-			Telegram t1 = (Telegram)pMsg;
-			if (ReferenceEquals(t1, null)) return false;
+			Telegram other = (Telegram)pMsg;
+			if (ReferenceEquals(other, null)) return false;
 			
-			return (Math.Abs(this.DispatchTime - t1.DispatchTime) < smallestDelay) && 
-				    this.Sender == t1.Sender && this.Receiver == t1.Receiver && this.Message == t1.Message;
+			return (Math.Abs(this.DispatchTime - other.DispatchTime) < smallestDelay) && 
+				    this.Sender == other.Sender && this.Receiver == other.Receiver && this.Message == other.Message;
 		}
 		
 		/// <summary>
