@@ -22,6 +22,7 @@ namespace UnityEngine
 	{
 		public float x, y, z;
 		public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
+		public float this[int index] { get { return index == 0 ? x : index == 1 ? y : z; } }
 		public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
 		public static Vector3 one { get { return new Vector3(1, 1, 1); } }
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
@@ -191,9 +192,7 @@ namespace UnityEngine
 				var min = box.Min; var max = box.Max;
 				for (int axis = 0; axis < 3 && near <= far; axis++)
 				{
-					float o = axis == 0 ? ray.origin.x : axis == 1 ? ray.origin.y : ray.origin.z;
-					float d = axis == 0 ? ray.direction.x : axis == 1 ? ray.direction.y : ray.direction.z;
-					float lo = axis == 0 ? min.x : axis == 1 ? min.y : min.z, hi = axis == 0 ? max.x : axis == 1 ? max.y : max.z;
+					float o = ray.origin[axis], d = ray.direction[axis], lo = min[axis], hi = max[axis];
 					if (d == 0) { if (o < lo || o > hi) near = far + 1; continue; }
 					float t1 = (lo - o) / d, t2 = (hi - o) / d;
 					near = Math.Max(near, Math.Min(t1, t2));
