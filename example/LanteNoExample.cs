@@ -58,10 +58,10 @@ public static class LanteNoExample
 		dispatcher.DispatchMessage(0.5, red.ID, blue.ID, MessageType.NO_MESSAGE, "hello later");
 		for (int i = 0; i < 30; i++) Frame();
 		Console.WriteLine("to every entity of the default type:");
-		dispatcher.DispatchMessage(0, red.ID, EntityType.DEFAULT_ENTITY_TYPE, MessageType.NO_MESSAGE, "to all racers", true);
+		dispatcher.DispatchMessage(MessageDispatcher.SEND_MSG_IMMEDIATELY, red.ID, EntityType.DEFAULT_ENTITY_TYPE, MessageType.NO_MESSAGE, "to all racers", true);
 		Console.WriteLine("to the enemies channel:");
 		EntityManager.Instance().RegisterEntity(MessageChannel.ENEMIES_CHANNEL, blue);
-		dispatcher.DispatchMessage(0, red.ID, MessageType.NO_MESSAGE, "to enemies", false, MessageChannel.ENEMIES_CHANNEL);
+		dispatcher.DispatchMessage(MessageDispatcher.SEND_MSG_IMMEDIATELY, red.ID, MessageType.NO_MESSAGE, "to enemies", false, MessageChannel.ENEMIES_CHANNEL);
 		Engine.Quit();
 	}
 }
